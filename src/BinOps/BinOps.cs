@@ -84,7 +84,7 @@ namespace HashGenSboxEncoder.BinOps
                 byte[] dest = new byte[countbytes];
 
                 if (startpos < ba.Length)
-                    Buffer.BlockCopy(ba, startpos, dest, 0, countbytes);
+                    Buffer.BlockCopy(ba, startpos, dest, 0, Math.Min(countbytes, ba.Length - startpos));
 
                 return dest;
             }
