@@ -307,7 +307,7 @@ namespace HashGenSboxEncoder.BinOps
             public static string ToBinaryString(byte bt)
             {
                 string binary = Convert.ToString(bt, 2);
-                return new string('0', 8 - binary.Length) + binary;
+                return new string('0', BitLogic.BitsInByte - binary.Length) + binary;
             }
 
             public static string ToStringXML<T>(T o, bool removeNsAndDeclaration = true)

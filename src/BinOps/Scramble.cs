@@ -13,10 +13,10 @@ namespace HashGenSboxEncoder.BinOps
             fixed (byte* k = &key[0])
             {
                 // Calculate how much of the block is scrambled with the full key.
-                long mFull = lenData / (lenKey * 8);
+                long mFull = lenData / (lenKey * BitLogic.BitsInByte);
 
                 // Calculate all bits, starting from the previous block and ending incomplete.
-                long mStart = lenData % (lenKey * 8);
+                long mStart = lenData % (lenKey * BitLogic.BitsInByte);
 
                 // Calculate Movement
                 // 3 cases for Movement:
@@ -29,7 +29,7 @@ namespace HashGenSboxEncoder.BinOps
                 while (pk < k + lenKey)
                 {
                     bitpos = 0;
-                    for (; bitpos < 8; bitpos++)
+                    for (; bitpos < BitLogic.BitsInByte; bitpos++)
                     {
                         if ((*pk >> bitpos & 1) == 1)
                         {
@@ -43,7 +43,7 @@ namespace HashGenSboxEncoder.BinOps
                 pk = k;
                 for (int i = 0; i < mStart; i++)
                 {
-                    bitpos = i % 8;
+                    bitpos = i % BitLogic.BitsInByte;
                     if (bitpos == 0 && i != 0)
                     {
                         pk++;
@@ -123,10 +123,10 @@ namespace HashGenSboxEncoder.BinOps
             fixed (byte* k = &key[0])
             {
                 // Calculate how much of the block is scrambled with the full key.
-                long mFull = lenData / (lenKey * 8);
+                long mFull = lenData / (lenKey * BitLogic.BitsInByte);
 
                 // Calculate all bits, starting from the previous block and ending incomplete.
-                long mStart = lenData % (lenKey * 8);
+                long mStart = lenData % (lenKey * BitLogic.BitsInByte);
 
                 // Calculate Movement
                 // 3 cases for Movement:
@@ -139,7 +139,7 @@ namespace HashGenSboxEncoder.BinOps
                 while (pk < k + lenKey)
                 {
                     bitpos = 0;
-                    for (; bitpos < 8; bitpos++)
+                    for (; bitpos < BitLogic.BitsInByte; bitpos++)
                     {
                         if ((*pk >> bitpos & 1) == 1)
                         {
@@ -153,7 +153,7 @@ namespace HashGenSboxEncoder.BinOps
                 pk = k;
                 for (int i = 0; i < mStart; i++)
                 {
-                    bitpos = i % 8;
+                    bitpos = i % BitLogic.BitsInByte;
                     if (bitpos == 0 && i != 0)
                     {
                         pk++;
@@ -247,7 +247,7 @@ namespace HashGenSboxEncoder.BinOps
             if (action == CryAction.Encode)
             {
                 // Go through every bit set in key, and move these bits to the start.
-                for (long i = 0; i < lenData * 8; i++)
+                for (long i = 0; i < lenData * BitLogic.BitsInByte; i++)
                 {
                     // If bit i is set in key move bit accordingly.
                     if (BitLogic.GetBitR(key, i))
@@ -258,7 +258,7 @@ namespace HashGenSboxEncoder.BinOps
                 }
 
                 // Get every unset bit and move them to the end
-                for (long i = 0; i < lenData * 8; i++)
+                for (long i = 0; i < lenData * BitLogic.BitsInByte; i++)
                 {
                     // If bit i is not set in key move bit accordingly.
                     if (!BitLogic.GetBitR(key, i))
@@ -271,7 +271,7 @@ namespace HashGenSboxEncoder.BinOps
             else
             {
                 // Go through every bit set in key, and take these bits back from the start.
-                for (long i = 0; i < lenData * 8; i++)
+                for (long i = 0; i < lenData * BitLogic.BitsInByte; i++)
                 {
                     // If bit i is set in key move bit accordingly.
                     if (BitLogic.GetBitR(key, i))
@@ -282,7 +282,7 @@ namespace HashGenSboxEncoder.BinOps
                 }
 
                 // Get every unset bit and take them back from the end
-                for (long i = 0; i < lenData * 8; i++)
+                for (long i = 0; i < lenData * BitLogic.BitsInByte; i++)
                 {
                     // If bit i is not set in key move bit accordingly.
                     if (!BitLogic.GetBitR(key, i))
@@ -304,7 +304,7 @@ namespace HashGenSboxEncoder.BinOps
             if (action == CryAction.Encode)
             {
                 // Go through every bit set in key, and move these bits to the start.
-                for (long i = lenData * 8 - 1; i >= 0; i--)
+                for (long i = lenData * BitLogic.BitsInByte - 1; i >= 0; i--)
                 {
                     // If bit i is set in key move bit accordingly.
                     if (BitLogic.GetBitR(key, i))
@@ -315,7 +315,7 @@ namespace HashGenSboxEncoder.BinOps
                 }
 
                 // Get every unset bit and move them to the end
-                for (long i = lenData * 8 - 1; i >= 0; i--)
+                for (long i = lenData * BitLogic.BitsInByte - 1; i >= 0; i--)
                 {
                     // If bit i is not set in key move bit accordingly.
                     if (!BitLogic.GetBitR(key, i))
@@ -328,7 +328,7 @@ namespace HashGenSboxEncoder.BinOps
             else
             {
                 // Go through every bit set in key, and take these bits back from the start.
-                for (long i = lenData * 8 - 1; i >= 0; i--)
+                for (long i = lenData * BitLogic.BitsInByte - 1; i >= 0; i--)
                 {
                     // If bit i is set in key move bit accordingly.
                     if (BitLogic.GetBitR(key, i))
@@ -339,7 +339,7 @@ namespace HashGenSboxEncoder.BinOps
                 }
 
                 // Get every unset bit and take them back from the end
-                for (long i = lenData * 8 -1; i >= 0; i--)
+                for (long i = lenData * BitLogic.BitsInByte -1; i >= 0; i--)
                 {
                     // If bit i is not set in key move bit accordingly.
                     if (!BitLogic.GetBitR(key, i))
