@@ -24,7 +24,7 @@ namespace HashGenSboxEncoder.BinOps
                     byte* pArray = pA;
                     while (pArray < pA + length)
                     {
-                        if (*pArray != (byte)0x00)
+                        if (*pArray != 0x00)
                             return false;
 
                         pArray++;
@@ -114,7 +114,7 @@ namespace HashGenSboxEncoder.BinOps
                     byte* pArray = pA;
                     while (pArray < pA + length)
                     {
-                        if (*pArray != (byte)0x00)
+                        if (*pArray != 0x00)
                             count++;
                         pArray++;
                     }

@@ -371,7 +371,7 @@ namespace HashGenSboxEncoder.BinOps
             int ba = bytearray.Length - 1;
 
             // Check if any values are left in the array List.
-            while (ba >= 0 && bytearray[ba] == (byte) 0)
+            while (ba >= 0 && bytearray[ba] == 0)
             {
                 ba--;
                 bitpos -= BitLogic.BitsInByte;
