@@ -368,23 +368,23 @@ namespace HashGenSboxEncoder.BinOps
             int bitpos = BitLogic.BitsInByte * bytearray.Length;
 
             // Create and load counting variable with the index of the last element of the list.
-            int ba = bytearray.Length - 1;
+            int bytepos = bytearray.Length - 1;
 
             // Check if any values are left in the array List.
-            while (ba >= 0 && bytearray[ba] == 0)
+            while (bytepos >= 0 && bytearray[bytepos] == 0)
             {
-                ba--;
+                bytepos--;
                 bitpos -= BitLogic.BitsInByte;
             }
 
             // Return 0 if no bit is set
-            if (ba < 0)
+            if (bytepos < 0)
             {
                 return 0;
             }
 
             // Now calculate at what bit is the highest set.
-            byte currentByte = bytearray[ba];
+            byte currentByte = bytearray[bytepos];
             byte bitposInByte = 0b10000000; // Start at highest bit
 
             while (bitpos >= 0 && (currentByte & bitposInByte) == 0)
